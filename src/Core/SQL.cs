@@ -65,15 +65,7 @@ namespace InovarMais.Core
         {
             var ligacao = Fornecedor.CreateConnection();
             ligacao.ConnectionString = Ligacoes[bd];
-            try
-            {
-                ligacao.Open();
-            }
-            catch (Exception)
-            {
-                ligacao.Dispose();
-                throw;
-            }
+            ligacao.Open();
             return ligacao;
         }
     }
