@@ -43,8 +43,7 @@ namespace selneLor
             {
                 // Any failure while connecting or querying is swallowed on purpose, so the export
                 // falls back instead of failing.
-                bool canc = SQL.CanConnectTo(BdItem.Pessoal);
-                if (canc)
+                if (SQL.CanConnectTo(BdItem.Pessoal))
                 {
                     // verifica se tem docentes
                     temPessoal = SQL.Q(BdItem.Pessoal, "select pk_pessoal from pessoal", SQL.EmptyParam).Rows.Count > 0;
@@ -71,10 +70,9 @@ namespace selneLor
 
                 foreach (System.Data.DataRow dr in dtDados.Rows)
                 {
-                    var PK_Pessoal = dr["PK_Pessoal"];
                     // PK_Pessoal comes from an inner join and is numeric, so the filter text is an
                     // integer comparison.
-                    System.Data.DataRow[] aHab = dtDadosHab.Select("FK_Pessoal = " + PK_Pessoal);
+                    System.Data.DataRow[] aHab = dtDadosHab.Select("FK_Pessoal = " + dr["PK_Pessoal"]);
                     // A teacher with no qualification rows keeps the empty code and name from the
                     // query.
                     if (aHab.Length > 0)
