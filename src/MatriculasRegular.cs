@@ -46,12 +46,12 @@ namespace selneLor
                 int nivel = 0;
                 // A non-numeric level becomes 0 and is still passed to CalculaSituacao.
                 int.TryParse(r["COD_NIVEL_ESCOLAR_GRUPO"].ToString(), out nivel);
-                string nomeSitucao = r["NOME_RESULTADO_MATRICULA"].ToString().Trim();
+                string nomeSituacao = r["NOME_RESULTADO_MATRICULA"].ToString().Trim();
                 // A blank result is treated as N/A before it is mapped, matching the N/A the query
                 // produces for a missing evaluation.
-                if (string.IsNullOrEmpty(nomeSitucao))
-                    nomeSitucao = "N/A";
-                Situacao s = Utils.CalculaSituacao(nomeSitucao, nivel);
+                if (string.IsNullOrEmpty(nomeSituacao))
+                    nomeSituacao = "N/A";
+                Situacao s = Utils.CalculaSituacao(nomeSituacao, nivel);
 
                 r["COD_RESULTADO_MATRICULA"] = s.Codigo;
                 r["NOME_RESULTADO_MATRICULA"] = s.Descricao;
